@@ -1,0 +1,13 @@
+// Stand-in for Anti-Cheat Toolkit's ObscuredPrefs (CodeStage.AntiCheat.ObscuredTypes): the values
+// are kept in PlayerPrefs as they are, with no obscuring.
+using UnityEngine;
+
+namespace CodeStage.AntiCheat.ObscuredTypes
+{
+    public static class ObscuredPrefs
+    {
+        public static bool HasKey(string key) => PlayerPrefs.HasKey(key);
+        public static int GetInt(string key) => PlayerPrefs.GetInt(key);
+        public static void SetInt(string key, int value) => PlayerPrefs.SetInt(key, value);
+    }
+}
