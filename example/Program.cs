@@ -11,7 +11,7 @@ using UnityEngine;
 /// Starts at the level named by the first argument (mainmenu by default) and reads lines from
 /// standard input: "Object Message [arg]" sends a message to the named object, "Type.Member
 /// [args]" calls a static method or sets a static field, "wait N" runs N seconds. After each line
-/// a second of frames runs, then the level and every shown text are printed.
+/// a second of frames runs, then the level and every text shown are printed.
 /// </summary>
 public static class Program
 {
@@ -86,7 +86,7 @@ public static class Program
             return;
         Console.WriteLine("level " + Application.loadedLevelName);
         foreach (TextMesh text in Resources.FindObjectsOfTypeAll(typeof(TextMesh)))
-            if (text.gameObject.activeInHierarchy && text.renderer.enabled)
+            if (text.gameObject.activeInHierarchy && text.renderer.enabled && text.text.Length > 0)
                 Console.WriteLine("  " + text.name + ": " + text.text.Replace("\n", "\n    "));
     }
 }

@@ -1,12 +1,19 @@
 // The scenes of the levels that the jobs reach, built and wired as the editor would save them.
+using System;
+using System.IO;
 using UnityEngine;
 
 /// <summary>Registers a builder for each level; levels without one load empty.</summary>
 public static class Scenes
 {
+    /// <summary>The config server: CONFIG_SERVER_URL, else the config-server folder beside the program.</summary>
+    public static string ConfigServerUrl =>
+        Environment.GetEnvironmentVariable("CONFIG_SERVER_URL") ?? new Uri(Path.Combine(AppContext.BaseDirectory, "config-server")).AbsoluteUri;
+
     public static void Register()
     {
         UnityHost.RegisterScene(LoadingLevel.levelLoading, Loading);
+        UnityHost.RegisterScene(LoadingLevel.levelMainMenu, MainMenuScene);
     }
 
     static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
@@ -17,12 +24,92 @@ public static class Scenes
         return g;
     }
 
+    static GameObject Box(string name, GameObject parent, float x, float y, float width, float height)
+    {
+        var g = Obj(name, parent, x, y);
+        g.transform.localScale = new Vector3(width, height, 1);
+        g.AddComponent<Renderer>();
+        return g;
+    }
+
+    /// <summary>A text; with a key it is a label translated by MUI_Translate.</summary>
+    static TextMesh Text(string name, GameObject parent, float x, float y, string key = null)
+    {
+        var text = Obj(name, parent, x, y).AddComponent<TextMesh>();
+        if (key != null)
+            text.gameObject.AddComponent<MUI_Translate>().key = key;
+        return text;
+    }
+
+    /// <summary>A button that calls function on target with its parameter when it gets Click.</summary>
+    static MUI_click_CallFunction_String Button(string name, GameObject parent, float x, float y, GameObject target, string function)
+    {
+        var button = Obj(name, parent, x, y).AddComponent<MUI_click_CallFunction_String>();
+        button.target = target;
+        button.functionName = function;
+        return button;
+    }
+
     /// <summary>The loading screen: a LoadingLevel with its progress group and bar.</summary>
     static void Loading()
     {
         var loading = Obj("LoadingLevel").AddComponent<LoadingLevel>();
         loading.progressGroup = Obj("progressGroup");
-        loading.progressBar = Obj("progressBar", loading.progressGroup);
-        loading.progressBar.AddComponent<Renderer>();
+        loading.progressBar = Box("progressBar", loading.progressGroup, 0, 0, 10, 1);
+    }
+
+    /// <summary>
+    /// The main menu with its language and credits screens, the settings window, the music, the
+    /// config download and the fade.
+    /// </summary>
+    static void MainMenuScene()
+    {
+        var root = Obj("MainMenu");
+        var menu = root.AddComponent<MainMenu>();
+        menu.mainScreen = Obj("mainScreen", root);
+        menu.startGameButtonText = Text("startGameButtonText", menu.mainScreen, 0, 3);
+        Text("chooseRaceButton", menu.mainScreen, 0, 2, "tChooseRace");
+        Text("cloudButton", menu.mainScreen, 0, 1, "tCloudSave");
+        Text("exitButton", menu.mainScreen, 0, 0, "tExit");
+        menu.versionText = Text("versionText", menu.mainScreen, -8, -4);
+        menu.versionUnderscore = Text("versionUnderscore", menu.mainScreen, -8, -4.5f);
+        menu.versionInfo = Text("versionInfo", menu.mainScreen, -8, -6);
+        menu.specialVersionInfo = Text("specialVersionInfo", menu.mainScreen, 0, 5);
+        menu.updateAvailableInfo = Text("updateAvailableInfo", menu.mainScreen, 0, -2);
+
+        menu.newLanguageChangeScreen = Obj("newLanguageChangeScreen", root);
+        menu.newLanguageChangeScreen.SetActive(false);
+        menu.newLanguageChangeText = Text("newLanguageChangeText", menu.newLanguageChangeScreen, 0, 1);
+        Text("applyButton", menu.newLanguageChangeScreen, 0, -1, "tApply");
+
+        var languageScreen = Obj("languageScreen", root, 20, 0);
+        Text("languageTitle", languageScreen, 0, 4, "tLanguage");
+        menu.langButtonArea = Box("langButtonArea", languageScreen, 0, 0, 12, 6);
+        menu.langButtonPrefab = Button("langButton", languageScreen, 0, 0, root, "SetLanguage").gameObject;
+        Text("label", menu.langButtonPrefab, 0, 0);
+        menu.langButtonBack = Text("langButtonBack", languageScreen, 0, 0, "tBack").gameObject;
+
+        menu.creditsAnchor = Obj("creditsAnchor", root, 40, 0);
+        menu.creditsAnchorTop = Obj("creditsAnchorTop", menu.creditsAnchor, 0, 4);
+        menu.creditsBkg = Box("creditsBkg", menu.creditsAnchor, 0, 0, 10, 8);
+        menu.creditsScroller = Obj("creditsScroller", menu.creditsAnchor);
+        menu.creditsScroller.AddComponent<MUI_Scroll>();
+        menu.creditsText = Text("creditsText", menu.creditsScroller, 0, 3);
+
+        var window = Obj("MenuWindow", null, 0, -10);
+        window.AddComponent<MenuWindow>().textMessage = Text("menuWindowMessage", window, 0, 1);
+        Text("saveButton", window, -2, 0, "tSave");
+        Text("clearSaveButton", window, 2, 0, "tClearSave");
+
+        var music = Obj("MusicManager");
+        music.AddComponent<AudioSource>();
+        music.AddComponent<MusicManager>().songs = new[] {
+            AudioClip.Create("song1", 44100 * 20, 2, 44100, false),
+            AudioClip.Create("song2", 44100 * 30, 2, 44100, false) };
+
+        Obj("GameConfig").AddComponent<GameConfig>().serverUrl = ConfigServerUrl;
+
+        var fade = Box("Fade", null, 0, 0, 100, 100).AddComponent<MUI_Fade>();
+        fade.text = Text("fadeText", fade.gameObject, 0, 0);
     }
 }

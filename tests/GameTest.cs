@@ -1,18 +1,30 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Starts each test on a fresh engine and an empty data folder, with the example's scenes.</summary>
+/// <summary>
+/// Starts each test on a fresh engine, an empty data folder and the desktop build in English,
+/// with the example's scenes.
+/// </summary>
 public abstract class GameTest
 {
+    static readonly FieldInfo[] platformFields = typeof(Platform).GetFields();
+    static readonly object[] desktop = platformFields.Select(f => f.GetValue(null)).ToArray();
+
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
         UnityHost.Reset();
         Scenes.Register();
+        for (int i = 0; i < platformFields.Length; i++)
+            platformFields[i].SetValue(null, desktop[i]);
+        Trl.SetLanguage("EN");
+        CloudSave_Controller.Instance.loggingIn = false;
     }
 
     protected static void Run(float seconds)
@@ -20,4 +32,20 @@ public abstract class GameTest
         for (float t = 0; t < seconds; t += UnityHost.frameTime)
             UnityHost.Frame();
     }
+
+    protected static void Load(string level)
+    {
+        Application.LoadLevel(level);
+        Run(0.1f);
+    }
+
+    protected static string Text(string name) => GameObject.Find(name).GetComponent<TextMesh>().text;
+
+    protected static void Send(string name, string message, object value = null)
+    {
+        GameObject.Find(name).SendMessage(message, value);
+        Run(0.1f);
+    }
+
+    protected static string SavePath => Path.Combine(Application.persistentDataPath, "save.txt");
 }

@@ -17,6 +17,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Texture mainTexture { get; set; }
+        public Color color { get; set; } = Color.white;
         public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
         public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out float v) ? v : 0;
     }

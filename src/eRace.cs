@@ -1,0 +1,7 @@
+/// <summary>
+/// The races a player can lead.
+/// </summary>
+public enum eRace
+{
+    human
+}

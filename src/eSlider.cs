@@ -1,0 +1,7 @@
+/// <summary>
+/// The settings sliders.
+/// </summary>
+public enum eSlider
+{
+    Music
+}
