@@ -50,6 +50,8 @@ public static class Program
         GameObject target = GameObject.Find(words[0]);
         if (target || !words[0].Contains('.'))
         {
+            if (!target)
+                throw new ArgumentException("no object " + words[0]);
             if (words.Length > 2)
                 target.SendMessage(words[1], int.TryParse(words[2], out int number) ? number : (object)words[2]);
             else

@@ -111,5 +111,42 @@ public static class Scenes
 
         var fade = Box("Fade", null, 0, 0, 100, 100).AddComponent<MUI_Fade>();
         fade.text = Text("fadeText", fade.gameObject, 0, 0);
+
+        OfferWallObjects();
+    }
+
+    /// <summary>
+    /// The offer wall, its open button and the offer list, a window that the open button shows
+    /// and its back button hides.
+    /// </summary>
+    static void OfferWallObjects()
+    {
+        Obj("OfferWall").AddComponent<OfferWall>();
+        var windows = Obj("Windows");
+        windows.AddComponent<ScreenSwitch>();
+        var open = Obj("offerWallOpen", null, 8, 3).AddComponent<OfferWall_OpenButton>();
+        open.button = Button("offerWallButton", open.gameObject, 0, 0, windows, "Show").gameObject;
+        open.button.GetComponent<MUI_click_CallFunction_String>().param = "offerList";
+        Text("offerWallButtonLabel", open.button, 0, 0, "tOfferWall");
+
+        var listObject = Obj("offerList", windows);
+        var list = listObject.AddComponent<OfferWall_List>();
+        list.anchorCenter = Obj("anchorCenter", listObject);
+        list.anchorItems = Obj("anchorItems", listObject, 0, 4);
+        list.anchorItems.AddComponent<MUI_Scroll>();
+        var row = list.itemPrefab = new OfferWallItemObject();
+        row.group = Obj("offerRow", list.anchorItems);
+        row.button = Obj("offerButton", row.group, 6, 0);
+        Text("offerButtonLabel", row.button, 0, 0);
+        row.icon = Box("offerIcon", row.group, -6, 0, 1, 1);
+        row.name = Text("offerName", row.group, -4, 0.5f);
+        row.installInfo = Text("offerInstallInfo", row.group, -4, -0.5f);
+        row.descriptionButton = Obj("offerDescriptionButton", row.group, 4, 0);
+        row.nextPos = Obj("offerNextPos", row.group, 0, -2);
+        list.descriptionGroup = Obj("offerDescription", listObject, 10, 0);
+        list.descriptionText = Text("offerDescriptionText", list.descriptionGroup, 0, 0);
+        list.buttonBack = Button("offerListBack", listObject, 0, -5, windows, "Show").gameObject;
+        Text("offerListBackLabel", list.buttonBack, 0, 0, "tBack");
+        listObject.SetActive(false);
     }
 }

@@ -9,6 +9,10 @@ public class Platform
     public static bool google = false;
     public static bool amazonAppstore = false;
     public static bool amazonUnderground = false;
+    public static bool androidAppsClub = false;
+    public static bool androidLeTang = false;
+    public static bool androidXiaomi = false;
+    public static bool cafeBazaar = false;
     public static bool steam = false;
     public static bool winStore = false;
     public static bool winPhone = false;

@@ -43,6 +43,11 @@ public class Player
         return Save().TryGetValue(key, out value) ? value : string.Empty;
     }
 
+    public static bool HaveGameSave()
+    {
+        return File.Exists(SavePath);
+    }
+
     public static void SaveToDisk()
     {
         List<string> lines = new List<string>();

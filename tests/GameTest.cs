@@ -19,6 +19,7 @@ public abstract class GameTest
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
+        Environment.SetEnvironmentVariable("CONFIG_SERVER_URL", null);
         UnityHost.Reset();
         Scenes.Register();
         for (int i = 0; i < platformFields.Length; i++)
@@ -46,6 +47,27 @@ public abstract class GameTest
         GameObject.Find(name).SendMessage(message, value);
         Run(0.1f);
     }
+
+    /// <summary>What the game prints while the action runs.</summary>
+    protected static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
+    /// <summary>The texts of the shown objects of that name.</summary>
+    protected static string[] Texts(string name) => Resources.FindObjectsOfTypeAll(typeof(TextMesh)).Cast<TextMesh>()
+        .Where(t => t.name == name && t.gameObject.activeInHierarchy).Select(t => t.text).ToArray();
 
     protected static string SavePath => Path.Combine(Application.persistentDataPath, "save.txt");
 }

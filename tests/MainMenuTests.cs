@@ -124,14 +124,7 @@ public class MainMenuTests : GameTest
     {
         Platform.google = google;
         Environment.SetEnvironmentVariable("CONFIG_SERVER_URL", server);
-        try
-        {
-            Load(LoadingLevel.levelMainMenu);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("CONFIG_SERVER_URL", null);
-        }
+        Load(LoadingLevel.levelMainMenu);
         Assert.Equal(notice, GameObject.Find("updateAvailableInfo")?.GetComponent<TextMesh>().text);
     }
 

@@ -43,6 +43,7 @@ namespace UnityEngine
             value?.children.Add(this);
         }
 
+        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string name) => children.FirstOrDefault(c => c.name == name);
     }
