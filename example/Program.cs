@@ -8,7 +8,8 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
-/// Starts at the level named by the first argument (mainmenu by default) and reads lines from
+/// Starts at the level named by the first argument (mainmenu by default), with --multiplayer in a
+/// match that the lobby has set up, and reads lines from
 /// standard input: "Object Message [arg]" sends a message to the named object, "Type.Member
 /// [args]" calls a static method or sets a static field, "wait N" runs N seconds. After each line
 /// a second of frames runs, then the level and every text shown are printed.
@@ -20,6 +21,8 @@ public static class Program
     public static void Main(string[] args)
     {
         Scenes.Register();
+        if (args.Contains("--multiplayer"))
+            Scenes.CreateMultiplayerGame();
         Application.LoadLevel(args.FirstOrDefault(a => !a.StartsWith("--")) ?? LoadingLevel.levelMainMenu);
         Run(1);
         string line;

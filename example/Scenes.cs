@@ -14,6 +14,26 @@ public static class Scenes
     {
         UnityHost.RegisterScene(LoadingLevel.levelLoading, Loading);
         UnityHost.RegisterScene(LoadingLevel.levelMainMenu, MainMenuScene);
+        foreach (string level in new[] { LoadingLevel.levelTutorial, Player.GetMapSceneName(eRace.human), Player.GetBaseSceneName(eRace.human) })
+            UnityHost.RegisterScene(level, MissionScene);
+    }
+
+    /// <summary>The match as the lobby leaves it: the local player against one opponent, clans only.</summary>
+    public static MultiplayerGame CreateMultiplayerGame()
+    {
+        var game = Obj("MultiplayerGame").AddComponent<MultiplayerGame>();
+        game.gameConfig.clansOnlyGame = true;
+        game.playersOnStart = new[] { new MultiplayerPlayer { clanTag = "WOLF" }, new MultiplayerPlayer { clanTag = "BEAR" } };
+        game.totalDealtDamage = 1234.7f;
+        game.totalReceivedDamage = 801.2f;
+        game.damageRewardGold = 120.5f;
+        game.victoryRewardGold = 300;
+        game.chestLootedGold = 49.9f;
+        game.chestLootedScrollsCount = 2;
+        game.chestLootedPotionsCount = 1;
+        game.scorePoints = 25;
+        game.tournamentPoints = 10;
+        return game;
     }
 
     static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
@@ -41,6 +61,23 @@ public static class Scenes
         return text;
     }
 
+    /// <summary>A text that the scene shows as it is.</summary>
+    static TextMesh Label(string name, GameObject parent, float x, float y, string label)
+    {
+        var text = Text(name, parent, x, y);
+        text.text = label;
+        return text;
+    }
+
+    static MultiplayerGameChatScreenKeyboard Keyboard(string name, GameObject parent)
+    {
+        var keyboard = Obj(name, parent).AddComponent<MultiplayerGameChatScreenKeyboard>();
+        Label(name + "Input", keyboard.gameObject, 0, 0, "Type a message");
+        keyboard.receivedChatSign = Label(name + "NewChat", keyboard.gameObject, 0, 1, "New message!").gameObject;
+        keyboard.gameObject.SetActive(false);
+        return keyboard;
+    }
+
     /// <summary>A button that calls function on target with its parameter when it gets Click.</summary>
     static MUI_click_CallFunction_String Button(string name, GameObject parent, float x, float y, GameObject target, string function)
     {
@@ -48,6 +85,12 @@ public static class Scenes
         button.target = target;
         button.functionName = function;
         return button;
+    }
+
+    static void Fade()
+    {
+        var fade = Box("Fade", null, 0, 0, 100, 100).AddComponent<MUI_Fade>();
+        fade.text = Text("fadeText", fade.gameObject, 0, 0);
     }
 
     /// <summary>The loading screen: a LoadingLevel with its progress group and bar.</summary>
@@ -109,8 +152,7 @@ public static class Scenes
 
         Obj("GameConfig").AddComponent<GameConfig>().serverUrl = ConfigServerUrl;
 
-        var fade = Box("Fade", null, 0, 0, 100, 100).AddComponent<MUI_Fade>();
-        fade.text = Text("fadeText", fade.gameObject, 0, 0);
+        Fade();
 
         OfferWallObjects();
     }
@@ -148,5 +190,62 @@ public static class Scenes
         list.buttonBack = Button("offerListBack", listObject, 0, -5, windows, "Show").gameObject;
         Text("offerListBackLabel", list.buttonBack, 0, 0, "tBack");
         listObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// A mission: its in-game window and the multiplayer mission screen with its message windows,
+    /// finish window, revenge controls, chat keyboards and chat lines.
+    /// </summary>
+    static void MissionScene()
+    {
+        var ingame = Obj("UI_Ingame").AddComponent<UI_Ingame>();
+        ingame.window = Obj("ingameWindow", ingame.gameObject);
+        var endTurn = Label("endTurnButton", ingame.window, 6, -4, "End turn");
+        endTurn.gameObject.AddComponent<MUI_click_Effect>();
+        Label("chatButton", ingame.window, 4, -4, "Chat");
+
+        var root = Obj("UI_Multiplayer");
+        var ui = root.AddComponent<UI_Multiplayer>();
+        ui.multiplayerOnlyUI = new[] { Label("matchLabel", root, -6, 4, "Multiplayer match").gameObject };
+        ui.singleplayerOnlyUI = new[] { Label("campaignLabel", root, -6, 4, "Campaign").gameObject };
+        ui.otherTurnDisabledUI = new[] { endTurn.gameObject };
+        ui.messageInfoWindow = Obj("messageInfoWindow", root, 0, 2);
+        ui.messageInfoText = Text("messageInfoText", ui.messageInfoWindow, 0, 0);
+        ui.message2InfoWindow = Obj("message2InfoWindow", root, 0, 1);
+        ui.message2InfoText = Text("message2InfoText", ui.message2InfoWindow, 0, 0);
+        ui.messageSmallInfoWindow = Obj("messageSmallInfoWindow", root, 0, 0);
+        ui.messageSmallInfoText = Text("messageSmallInfoText", ui.messageSmallInfoWindow, 0, 0);
+        ui.messageSmallInfoColorBlink = new Color(1, 0, 0);
+
+        ui.finishWindow = Obj("finishWindow", root);
+        string[] figures = { "finishTitle", "finishSubtitle", "dealtDamage", "receivedDamage", "damageReward", "victoryReward",
+            "chestGold", "chestScrollsPotions", "totalReward", "scorePoints", "tournamentPoints" };
+        ui.finishWindowTexts = new TextMesh[figures.Length];
+        for (int i = 0; i < figures.Length; i++)
+            ui.finishWindowTexts[i] = Text(figures[i], ui.finishWindow, 2, 4 - i * 0.7f);
+        ui.finishWindowVictoryTexts = new[] { ui.finishWindowTexts[5], ui.finishWindowTexts[8], ui.finishWindowTexts[9], ui.finishWindowTexts[10] };
+        ui.finishWindowVictoryLabels = new[] { Label("victoryRewardLabel", ui.finishWindow, -2, 0.5f, "Victory reward"),
+            Label("totalRewardLabel", ui.finishWindow, -2, -1.6f, "Total reward"), Label("scoreLabel", ui.finishWindow, -2, -2.3f, "Score"),
+            Label("tournamentLabel", ui.finishWindow, -2, -3, "Tournament") };
+        ui.finishWindowShowChatButtonItems = new[] { Label("finishChatButton", ui.finishWindow, -4, -4, "Chat").gameObject };
+        ui.finishWindowButtonClose = Label("finishClose", ui.finishWindow, 0, -4, "Close").gameObject;
+        ui.finishWindowButtonClose2 = Label("finishClose2", ui.finishWindow, 2, -4, "Close").gameObject;
+        ui.finishWindowButtonRevenge = Obj("finishRevenge", ui.finishWindow, 4, -4);
+        ui.finishWindowButtonRevengeText = Label("finishRevengeText", ui.finishWindowButtonRevenge, 0, 0, "Revenge");
+        ui.finishWindowButtonRevengeReady = Obj("finishRevengeReady", ui.finishWindow, 4, -4).AddComponent<CloudSave_Checkbox>();
+        Label("finishRevengeReadyLabel", ui.finishWindowButtonRevengeReady.gameObject, 0, 0, "Ready for revenge");
+        ui.finishWindow.SetActive(false);
+        ui.finishHideWindows = new[] { ingame.window };
+
+        ui.buttonCameraOnPlayer = Label("cameraOnPlayer", root, 6, 4, "Look at the enemy").gameObject;
+        ui.buttonCameraOnEnemy = Label("cameraOnEnemy", root, 6, 4, "Look at your army").gameObject;
+        ui.chatKeyboard = Keyboard("chatKeyboard", root);
+        ui.chatInputKeyboard = Keyboard("chatInputKeyboard", root);
+        ui.chatLines = new TextMesh[4];
+        for (int i = 0; i < ui.chatLines.Length; i++)
+            ui.chatLines[i] = Text("chatLine" + i, root, -6, -1 - i * 0.7f);
+        ui.chatTextColorTeam = new Color(0, 1, 0);
+
+        Fade();
     }
 }

@@ -105,6 +105,14 @@ public class Player
         Save()["Difficulty"] = difficulty.ToString();
     }
 
+    /// <summary>
+    /// Keeps how the last multiplayer match ended.
+    /// </summary>
+    public static void BackFromMulti(eBackFromMulti result)
+    {
+        Save()["BackFromMulti"] = result.ToString();
+    }
+
     public static string GetMapSceneName(eRace race)
     {
         return LoadingLevel.levelMapPrefix + race;

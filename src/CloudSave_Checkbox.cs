@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A check box; isChecked is its state.
+/// </summary>
+[Serializable]
+public class CloudSave_Checkbox : MonoBehaviour
+{
+	public bool isChecked;
+}
