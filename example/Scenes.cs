@@ -247,5 +247,20 @@ public static class Scenes
         ui.chatTextColorTeam = new Color(0, 1, 0);
 
         Fade();
+        CutsceneObjects();
+    }
+
+    /// <summary>The cutscene, its dialogue, two units, the fights and the camera.</summary>
+    static void CutsceneObjects()
+    {
+        Obj("CutsceneManager").AddComponent<CutsceneManager>();
+        var dialogue = Obj("Dialogue").AddComponent<Dialogue>();
+        dialogue.window = Obj("dialogueWindow", dialogue.gameObject, 0, -3);
+        dialogue.text = Text("dialogueText", dialogue.window, 0, 0);
+        Label("dialogueOkLabel", Button("dialogueOk", dialogue.window, 4, -1, dialogue.gameObject, "OnClickClose").gameObject, 0, 0, "OK");
+        Obj("sniper", null, 10, 5).AddComponent<Unit>().id = 1;
+        Obj("enemy", null, 30, 12).AddComponent<Unit>().id = 5;
+        Obj("FightManager").AddComponent<FightManager>();
+        Obj("Camera", null, 0, 0).AddComponent<CameraMove>().transform.position = new Vector3(0, 0, -10);
     }
 }

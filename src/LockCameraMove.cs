@@ -1,0 +1,9 @@
+/*
+ * While activated, the player cannot move the camera; cutscenes hold it.
+ */
+using System;
+
+public class LockCameraMove
+{
+	public static bool activated;
+}
