@@ -46,7 +46,6 @@ namespace UnityEngine
         internal string level;
         internal int startFrame;
         public float progress { get; internal set; }
-        public bool isDone { get; internal set; }
     }
 
     public class TextAsset : Object
@@ -89,12 +88,11 @@ namespace UnityEngine
         internal static void Forget() => values = null;
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static int GetInt(string key) => HasKey(key) ? int.Parse(Values[key], CultureInfo.InvariantCulture) : 0;
-        public static void SetInt(string key, int value) => SetString(key, value.ToString(CultureInfo.InvariantCulture));
+        public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
         public static float GetFloat(string key, float defaultValue) => HasKey(key) ? float.Parse(Values[key], CultureInfo.InvariantCulture) : defaultValue;
-        public static void SetFloat(string key, float value) => SetString(key, value.ToString(CultureInfo.InvariantCulture));
-        public static void SetString(string key, string value) { Values[key] = value; Save(); }
+        public static void SetFloat(string key, float value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
+        static void Set(string key, string value) { Values[key] = value; Save(); }
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => p.Key + "=" + p.Value));
     }
 
@@ -128,7 +126,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone => download.IsCompleted;
+        internal bool isDone => download.IsCompleted;
         public string text => data == null ? "" : System.Text.Encoding.UTF8.GetString(data);
         public Texture2D texture => new Texture2D { data = data };
     }

@@ -51,8 +51,7 @@ namespace UnityEngine
             DestroyPending();
             foreach (var op in loads)
                 op.progress = 1;
-            var live = Scripts();
-            foreach (var b in live.Where(b => !b.started))
+            foreach (var b in Scripts().Where(b => !b.started))
                 if (b && b.gameObject.activeInHierarchy)
                 {
                     b.started = true;
@@ -68,7 +67,6 @@ namespace UnityEngine
             {
                 loads.Remove(op);
                 Application.LoadLevel(op.level);
-                op.isDone = true;
             }
             DestroyPending();
             Time.time += frameTime;
