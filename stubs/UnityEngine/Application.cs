@@ -58,8 +58,8 @@ namespace UnityEngine
         /// <summary>Every live object of the type, inactive ones too, in an array of that type.</summary>
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            Object[] found = UnityHost.objects.Where(g => g).SelectMany(g => g.components.Prepend<Object>(g))
-                .Where(o => type.IsInstanceOfType(o) && o).ToArray();
+            Object[] found = UnityHost.objects.SelectMany(g => g.components.Prepend<Object>(g))
+                .Where(o => type.IsInstanceOfType(o)).ToArray();
             var typed = (Object[])Array.CreateInstance(type, found.Length);
             found.CopyTo(typed, 0);
             return typed;

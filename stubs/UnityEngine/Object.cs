@@ -125,7 +125,7 @@ namespace UnityEngine
             GetComponent<T>() ?? transform.children.Select(t => t.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c);
 
         public static GameObject Find(string name) =>
-            UnityHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy && g);
+            UnityHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);

@@ -15,6 +15,7 @@ namespace UnityEngine
         public static bool quit;
 
         internal static int frameCount;
+        /// <summary>The live game objects: Kill takes a destroyed one out, with its destroyed components.</summary>
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> toDestroy = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
