@@ -63,6 +63,7 @@ public class GameConfig : MonoBehaviour
         }
         else
             Debug.Log("Config download failed: " + www.error);
+        www.Dispose();
         downloadFinished = true;
     }
 

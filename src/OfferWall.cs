@@ -459,12 +459,14 @@ public class OfferWall : MonoBehaviour
 			// Caching null makes later rereads flag this icon as failed instead of downloading it
 			// again.
 			textureCache.Add(new OfferTextureCache(offer.iconFile, null));
+			www.Dispose();
 			yield break;
 		}
 		
 		Debug.Log("Texture " + GameConfig.instance.serverUrl + "/" + offer.iconFile + " downloaded");
 		
 		offer.iconTexture = www.texture;
+		www.Dispose();
 		textureCache.Add(new OfferTextureCache(offer.iconFile, offer.iconTexture));
 	}
 }

@@ -43,10 +43,14 @@ public class OfferWall_List : MonoBehaviour
 
 	protected System.Collections.Generic.List<OfferWallItemObject> itemsObjects = new System.Collections.Generic.List<OfferWallItemObject>();
 	/// <summary>
-	/// Zero means not yet initialised; FillOfferItems calls InitAnchorItems while it stays zero.
+	/// The anchor's world position before InitAnchorItems moved it.
 	/// </summary>
 	protected Vector3 posAnchorStart = Vector3.zero;
 	protected Vector3 posAnchorLocalStart = Vector3.zero;
+	/// <summary>
+	/// Set by InitAnchorItems; FillOfferItems calls it only while this is false.
+	/// </summary>
+	protected bool anchorItemsInitialised;
     
     protected bool resetScrollPos;
 
@@ -121,6 +125,7 @@ public class OfferWall_List : MonoBehaviour
 		posAnchorStart = anchorItems.transform.position;
 		anchorItems.transform.position = anchorItems.transform.position - off/2;
 		posAnchorLocalStart = anchorItems.transform.localPosition;
+		anchorItemsInitialised = true;
 	}
 
 	public virtual void FillOfferItems()
@@ -131,8 +136,8 @@ public class OfferWall_List : MonoBehaviour
 		Vector3 off = Vector3.zero;
 		GameObject child = null;
 
-		// Runs once, because InitAnchorItems sets posAnchorStart to the anchor's position.
-		if (posAnchorStart == Vector3.zero)
+		// Runs once, because InitAnchorItems sets anchorItemsInitialised.
+		if (!anchorItemsInitialised)
 			InitAnchorItems();
 
 		for (i=0; i<itemsObjects.Count; i++)

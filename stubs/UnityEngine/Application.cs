@@ -97,7 +97,7 @@ namespace UnityEngine
     }
 
     /// <summary>A download: http(s) through HttpClient, file:// from disk.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly Task download = Task.CompletedTask;
@@ -129,5 +129,7 @@ namespace UnityEngine
         internal bool isDone => download.IsCompleted;
         public string text => data == null ? "" : System.Text.Encoding.UTF8.GetString(data);
         public Texture2D texture => new Texture2D { data = data };
+
+        public void Dispose() => data = null;
     }
 }
