@@ -513,14 +513,14 @@ public class MainMenu : MonoBehaviour
         // Save old values
         float oldBkgScaleY = creditsBkg.transform.localScale.y;
         float oldBkgPosY = creditsBkg.transform.localPosition.y;
-        float oldTextHeight = (float)creditsText.renderer.bounds.size.y;
+        float oldTextHeight = creditsText.renderer.bounds.size.y;
 
         // Generate text and update the size
         creditsText.text = Trl.Get("tCredits");
         creditsText.gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 
         // Calculate new bkg scale
-        float newBkgHeight = oldBkgScaleY + Mathf.Max((float)creditsText.renderer.bounds.size.y - oldTextHeight, 0) / creditsAnchor.transform.localScale.y;
+        float newBkgHeight = oldBkgScaleY + Mathf.Max(creditsText.renderer.bounds.size.y - oldTextHeight, 0) / creditsAnchor.transform.localScale.y;
         Vector3 bkgLocalScale = creditsBkg.transform.localScale;
         bkgLocalScale.y = newBkgHeight;
         creditsBkg.transform.localScale = bkgLocalScale;

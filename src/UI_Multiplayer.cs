@@ -38,7 +38,7 @@ public class UI_Multiplayer : MonoBehaviour
 	public MultiplayerGameChatScreenKeyboard chatKeyboard;
 	public MultiplayerGameChatScreenKeyboard chatInputKeyboard;
 	public TextMesh[] chatLines;
-	public float chatScrollSpeed = ((float)2);
+	public float chatScrollSpeed = 2f;
 	public Color chatTextColorTeam;
 
 	[NonSerialized]
@@ -212,7 +212,7 @@ public class UI_Multiplayer : MonoBehaviour
 		}
 		messageInfoWindow.SetActive(true);
 		messageInfoText.text = text;
-		((Component)messageInfoText).gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
+		messageInfoText.gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 		messageInfoShowTime = Time.time;
 		// A showtime of zero or less leaves the hide time at 0, so the window stays until cleared
 		// or skipped. Example: showtime 3 at time 10 hides on the first frame after 13.
@@ -235,7 +235,7 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static bool IsImportantMessageInfoDisplayed()
 	{
-		return instance && instance.messageInfoWindow.activeSelf && instance.messageInfoImportant ? true : false;
+		return instance && instance.messageInfoWindow.activeSelf && instance.messageInfoImportant;
 	}
 
 	/// <summary>
@@ -243,7 +243,7 @@ public class UI_Multiplayer : MonoBehaviour
 	/// </summary>
 	public static bool IsImportantMessageInfoDisplayedForLongerThen(float t)
 	{
-		return IsImportantMessageInfoDisplayed() && Time.time - instance.messageInfoShowTime > t ? true : false;
+		return IsImportantMessageInfoDisplayed() && Time.time - instance.messageInfoShowTime > t;
 	}
 
 	public static void Message2Info(string text, float showtime, bool canBeSkipped)
@@ -269,7 +269,7 @@ public class UI_Multiplayer : MonoBehaviour
 		}
 		message2InfoWindow.SetActive(true);
 		message2InfoText.text = text;
-		((Component)message2InfoText).gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
+		message2InfoText.gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 		message2InfoShowTime = Time.time;
 		message2InfoHideTime = showtime <= 0 ? 0 : Time.time + showtime;
 		message2InfoCanBeSkipped = canBeSkipped;
@@ -290,12 +290,12 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static bool IsImportantMessage2InfoDisplayed()
 	{
-		return instance && instance.message2InfoWindow.activeSelf && instance.message2InfoImportant ? true : false;
+		return instance && instance.message2InfoWindow.activeSelf && instance.message2InfoImportant;
 	}
 
 	public static bool IsImportantMessage2InfoDisplayedForLongerThen(float t)
 	{
-		return IsImportantMessage2InfoDisplayed() && Time.time - instance.message2InfoShowTime > t ? true : false;
+		return IsImportantMessage2InfoDisplayed() && Time.time - instance.message2InfoShowTime > t;
 	}
 
 	public static void MessageSmallInfo(string text, float showtime, bool canBeSkipped, bool blink)
@@ -315,7 +315,7 @@ public class UI_Multiplayer : MonoBehaviour
 		messageSmallInfoWindow.SetActive(true);
 		messageSmallInfoText.text = text;
 		messageSmallInfoText.color = !blink ? messageSmallInfoColorOrg : messageSmallInfoColorBlink;
-		((Component)messageSmallInfoText).gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
+		messageSmallInfoText.gameObject.SendMessage("TextChanged", SendMessageOptions.DontRequireReceiver);
 		messageSmallInfoHideTime = showtime <= 0 ? 0 : Time.time + showtime;
 		messageSmallInfoCanBeSkipped = canBeSkipped;
 	}
@@ -393,7 +393,7 @@ public class UI_Multiplayer : MonoBehaviour
 			for (i = 0; i < finishWindowVictoryTexts.Length; i++)
 			{
 				// Halves the current alpha, so every call on a loss halves it again.
-				float a = finishWindowVictoryTexts[i].color.a / ((float)2);
+				float a = finishWindowVictoryTexts[i].color.a / 2f;
 				Color c = finishWindowVictoryTexts[i].color;
 				c.a = a;
 				finishWindowVictoryTexts[i].color = c;
@@ -401,7 +401,7 @@ public class UI_Multiplayer : MonoBehaviour
 
 			for (i = 0; i < finishWindowVictoryLabels.Length; i++)
 			{
-				float a = finishWindowVictoryLabels[i].color.a / ((float)2);
+				float a = finishWindowVictoryLabels[i].color.a / 2f;
 				Color c = finishWindowVictoryLabels[i].color;
 				c.a = a;
 				finishWindowVictoryLabels[i].color = c;
@@ -412,7 +412,7 @@ public class UI_Multiplayer : MonoBehaviour
 		bool possibleForTournament = false;
 		if (CloudSave_UserSession.active_tournament_info_saved.Length > 0)
 		{
-			TournamentInfo scoreTournamentsItem = MultiplayerWWW.ParseTournamentInfo(CloudSave_UserSession.active_tournament_info_saved);
+			MultiplayerWWW.ParseTournamentInfo(CloudSave_UserSession.active_tournament_info_saved);
 			possibleForTournament = true;
 		}
 		
@@ -488,13 +488,12 @@ public class UI_Multiplayer : MonoBehaviour
 
 				// A zero value means blinking has not started yet. The first toggle comes 0.8 s
 				// later, then the text stays visible for 0.8 s and hidden for 0.5 s.
-				if (finishWindowBlinkRevange == 0) finishWindowBlinkRevange = Time.time + ((float)0.8);
+				if (finishWindowBlinkRevange == 0) finishWindowBlinkRevange = Time.time + 0.8f;
 				if (!(Time.time <= finishWindowBlinkRevange))
 				{
-					b = false;
 					finishWindowButtonRevengeText.gameObject.renderer.enabled = !finishWindowButtonRevengeText.gameObject.renderer.enabled;
 					b = finishWindowButtonRevengeText.gameObject.renderer.enabled;
-					finishWindowBlinkRevange = Time.time + (!b ? ((float)0.5) : ((float)0.8));
+					finishWindowBlinkRevange = Time.time + (!b ? 0.5f : 0.8f);
 				}
 			}
 		}
@@ -534,7 +533,7 @@ public class UI_Multiplayer : MonoBehaviour
 			multiplayerQuickStart = MultiplayerGame.instance.IsQuickStartGameMode();
 		}
 
-		MUI_Fade.Out(((float)1));
+		MUI_Fade.Out(1f);
 
 		// The wait matches the 1 s fade, so the network shuts down and the level loads only after
 		// the screen is dark.
@@ -577,7 +576,7 @@ public class UI_Multiplayer : MonoBehaviour
 		chatInputKeyboard.hideShowWindows = hideShowWindows.ToArray();
 
 		MultiplayerGameChatScreenKeyboard keyboard = !ChatScreenKeyboard.showInputOnlyKeyboard ? chatKeyboard : chatInputKeyboard;
-		((Component)keyboard).gameObject.SetActive(true);
+		keyboard.gameObject.SetActive(true);
 	}
 
 	public static void HideMultiplayerChat()
@@ -587,8 +586,8 @@ public class UI_Multiplayer : MonoBehaviour
 
 	void HideMultiplayerChat2()
 	{
-		if (chatKeyboard && ((Component)chatKeyboard).gameObject.activeInHierarchy) chatKeyboard.CancelKeyboard();
-		if (chatInputKeyboard && ((Component)chatInputKeyboard).gameObject.activeInHierarchy) chatInputKeyboard.CancelKeyboard();
+		if (chatKeyboard && chatKeyboard.gameObject.activeInHierarchy) chatKeyboard.CancelKeyboard();
+		if (chatInputKeyboard && chatInputKeyboard.gameObject.activeInHierarchy) chatInputKeyboard.CancelKeyboard();
 	}
 
 	public static void OnReceivedMultiplayerChat(string chat, bool teamOnly)
@@ -598,8 +597,8 @@ public class UI_Multiplayer : MonoBehaviour
 
 	void OnReceivedMultiplayerChat2(string chat, bool teamOnly)
 	{
-		if (chatKeyboard && ((Component)chatKeyboard).gameObject.activeInHierarchy) ((ChatScreenKeyboard)chatKeyboard).OnReceivedMultiplayerChat();
-		if (chatInputKeyboard && ((Component)chatInputKeyboard).gameObject.activeInHierarchy) ((ChatScreenKeyboard)chatInputKeyboard).OnReceivedMultiplayerChat();
+		if (chatKeyboard && chatKeyboard.gameObject.activeInHierarchy) chatKeyboard.OnReceivedMultiplayerChat();
+		if (chatInputKeyboard && chatInputKeyboard.gameObject.activeInHierarchy) chatInputKeyboard.OnReceivedMultiplayerChat();
 
 		// When the list already holds one entry per visible line, the oldest is dropped so the
 		// count never exceeds chatLines.Length. Both lists are changed together so they stay the
@@ -630,7 +629,7 @@ public class UI_Multiplayer : MonoBehaviour
 			blinkMultiplayerShowChatButtonsCount = 5;
 			// Each chat resets the count to 5, but the timer is set only when no blink is running,
 			// so a burst of messages extends the blinking without restarting it.
-			if (blinkMultiplayerShowChatButtonsTime == 0) blinkMultiplayerShowChatButtonsTime = Time.time + ((float)0.8);
+			if (blinkMultiplayerShowChatButtonsTime == 0) blinkMultiplayerShowChatButtonsTime = Time.time + 0.8f;
 		}
 	}
 
@@ -648,7 +647,7 @@ public class UI_Multiplayer : MonoBehaviour
 				}
 			// b holds the state of the last non-null item. Items stay lit for 0.8 s and dark for
 			// 0.5 s.
-			blinkMultiplayerShowChatButtonsTime = Time.time + (!b ? ((float)0.5) : ((float)0.8));
+			blinkMultiplayerShowChatButtonsTime = Time.time + (!b ? 0.5f : 0.8f);
 
 			// The count only drops when the items turn visible, so a sequence of 5 blinks always
 			// ends lit. At zero the timer is cleared so the next chat can schedule a new first
@@ -732,7 +731,7 @@ public class UI_Multiplayer : MonoBehaviour
 		// are skipped.
 		for (int i = 0; i < otherTurnDisabledUI.Length; i++)
 		{
-			q = (MUI_click_Effect)(object)otherTurnDisabledUI[i].GetComponent(typeof(MUI_click_Effect));
+			q = (MUI_click_Effect)otherTurnDisabledUI[i].GetComponent(typeof(MUI_click_Effect));
 			if (q) q.SetEnabled(b);
 		}
 	}
