@@ -62,7 +62,7 @@ public class UI_Multiplayer : MonoBehaviour
 
 	bool finishWindowVictory;
 	bool finishWindowDraw;
-	float finishWindowBlinkRevange;
+	float finishWindowBlinkRevenge;
 	bool finishWindowReadyStartRevengeByLocalPlayer;
 
 	/// <summary>
@@ -77,7 +77,7 @@ public class UI_Multiplayer : MonoBehaviour
 
 	float blinkMultiplayerShowChatButtonsTime;
 	float blinkMultiplayerShowChatButtonsCount;
-	float blinkMultiplayerFinishMissionRevange;
+	float blinkMultiplayerFinishMissionRevenge;
 
 	Color chatTextColorNormal;
 	bool chatTextColorNormalInitialized;
@@ -195,10 +195,10 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void MessageInfo(string text, float showtime, bool canBeSkipped, bool important)
 	{
-		if (instance) instance.MessageInfoB(text, showtime, canBeSkipped, important);
+		if (instance) instance.ShowMessageInfo(text, showtime, canBeSkipped, important);
 	}
 
-	void MessageInfoB(string text, float showtime, bool canBeSkipped, bool important)
+	void ShowMessageInfo(string text, float showtime, bool canBeSkipped, bool important)
 	{
 		// Empty text clears and hides the window. The text must not be null.
 		if (text.Length == 0)
@@ -253,10 +253,10 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void Message2Info(string text, float showtime, bool canBeSkipped, bool important)
 	{
-		if (instance) instance.Message2InfoB(text, showtime, canBeSkipped, important);
+		if (instance) instance.ShowMessage2Info(text, showtime, canBeSkipped, important);
 	}
 
-	void Message2InfoB(string text, float showtime, bool canBeSkipped, bool important)
+	void ShowMessage2Info(string text, float showtime, bool canBeSkipped, bool important)
 	{
 		if (text.Length == 0)
 		{
@@ -300,10 +300,10 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void MessageSmallInfo(string text, float showtime, bool canBeSkipped, bool blink)
 	{
-		if (instance) instance.MessageSmallInfo2(text, showtime, canBeSkipped, blink);
+		if (instance) instance.ShowMessageSmallInfo(text, showtime, canBeSkipped, blink);
 	}
 
-	void MessageSmallInfo2(string text, float showtime, bool canBeSkipped, bool blink)
+	void ShowMessageSmallInfo(string text, float showtime, bool canBeSkipped, bool blink)
 	{
 		if (text.Length == 0)
 		{
@@ -327,7 +327,7 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void ShowFinishWindow(bool victory, bool draw)
 	{
-		if (instance) instance.ShowFinishWindow2(victory, draw);
+		if (instance) instance.OpenFinishWindow(victory, draw);
 	}
 
 	public static GameObject GetFinishWindow()
@@ -335,7 +335,7 @@ public class UI_Multiplayer : MonoBehaviour
 		return instance ? instance.finishWindow : null;
 	}
 
-	void ShowFinishWindow2(bool victory, bool draw)
+	void OpenFinishWindow(bool victory, bool draw)
 	{
 		HideMultiplayerChat();
 
@@ -442,12 +442,12 @@ public class UI_Multiplayer : MonoBehaviour
 		finishWindowButtonRevengeText.gameObject.renderer.enabled = true;
 		finishWindowButtonRevengeReady.gameObject.SetActive(false);
 
-		finishWindowBlinkRevange = 0;
+		finishWindowBlinkRevenge = 0;
 	}
 
 	public virtual void UpdateMultiplayerFinishWindow()
 	{
-		bool b;
+		bool textVisible;
 		if (!MultiplayerGame.instance) return;
 
 		if (!finishWindow.activeInHierarchy) return;
@@ -488,12 +488,12 @@ public class UI_Multiplayer : MonoBehaviour
 
 				// A zero value means blinking has not started yet. The first toggle comes 0.8 s
 				// later, then the text stays visible for 0.8 s and hidden for 0.5 s.
-				if (finishWindowBlinkRevange == 0) finishWindowBlinkRevange = Time.time + 0.8f;
-				if (!(Time.time <= finishWindowBlinkRevange))
+				if (finishWindowBlinkRevenge == 0) finishWindowBlinkRevenge = Time.time + 0.8f;
+				if (!(Time.time <= finishWindowBlinkRevenge))
 				{
 					finishWindowButtonRevengeText.gameObject.renderer.enabled = !finishWindowButtonRevengeText.gameObject.renderer.enabled;
-					b = finishWindowButtonRevengeText.gameObject.renderer.enabled;
-					finishWindowBlinkRevange = Time.time + (!b ? 0.5f : 0.8f);
+					textVisible = finishWindowButtonRevengeText.gameObject.renderer.enabled;
+					finishWindowBlinkRevenge = Time.time + (!textVisible ? 0.5f : 0.8f);
 				}
 			}
 		}
@@ -510,15 +510,15 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void BackFromMissionToBase(eBackFromMulti result)
 	{
-		if (instance) instance.BackFromMissionToBase2(result);
+		if (instance) instance.StartBackFromMissionToBase(result);
 	}
 
-	void BackFromMissionToBase2(eBackFromMulti result)
+	void StartBackFromMissionToBase(eBackFromMulti result)
 	{
-		StartCoroutine(BackFromMissionToBase3(result));
+		StartCoroutine(BackFromMissionToBaseRoutine(result));
 	}
 
-	IEnumerator BackFromMissionToBase3(eBackFromMulti result)
+	IEnumerator BackFromMissionToBaseRoutine(eBackFromMulti result)
 	{
 		// Only the first call runs the return sequence. The flag is never cleared here, so
 		// repeated clicks do nothing.
@@ -581,10 +581,10 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void HideMultiplayerChat()
 	{
-		if (instance) instance.HideMultiplayerChat2();
+		if (instance) instance.CancelChatKeyboards();
 	}
 
-	void HideMultiplayerChat2()
+	void CancelChatKeyboards()
 	{
 		if (chatKeyboard && chatKeyboard.gameObject.activeInHierarchy) chatKeyboard.CancelKeyboard();
 		if (chatInputKeyboard && chatInputKeyboard.gameObject.activeInHierarchy) chatInputKeyboard.CancelKeyboard();
@@ -592,10 +592,10 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void OnReceivedMultiplayerChat(string chat, bool teamOnly)
 	{
-		if (instance) instance.OnReceivedMultiplayerChat2(chat, teamOnly);
+		if (instance) instance.AddReceivedChat(chat, teamOnly);
 	}
 
-	void OnReceivedMultiplayerChat2(string chat, bool teamOnly)
+	void AddReceivedChat(string chat, bool teamOnly)
 	{
 		if (chatKeyboard && chatKeyboard.gameObject.activeInHierarchy) chatKeyboard.OnReceivedMultiplayerChat();
 		if (chatInputKeyboard && chatInputKeyboard.gameObject.activeInHierarchy) chatInputKeyboard.OnReceivedMultiplayerChat();
@@ -638,21 +638,21 @@ public class UI_Multiplayer : MonoBehaviour
 		// blink show multiplayer chat buttons
 		if (blinkMultiplayerShowChatButtonsCount > 0 && !(Time.time <= blinkMultiplayerShowChatButtonsTime))
 		{
-			bool b = false;
+			bool itemsVisible = false;
 			for (int i = 0; i < finishWindowShowChatButtonItems.Length; i++)
 				if (finishWindowShowChatButtonItems[i])
 				{
 					finishWindowShowChatButtonItems[i].renderer.enabled = !finishWindowShowChatButtonItems[i].renderer.enabled;
-					b = finishWindowShowChatButtonItems[i].renderer.enabled;
+					itemsVisible = finishWindowShowChatButtonItems[i].renderer.enabled;
 				}
-			// b holds the state of the last non-null item. Items stay lit for 0.8 s and dark for
-			// 0.5 s.
-			blinkMultiplayerShowChatButtonsTime = Time.time + (!b ? 0.5f : 0.8f);
+			// itemsVisible holds the state of the last non-null item. Items stay lit for 0.8 s and
+			// dark for 0.5 s.
+			blinkMultiplayerShowChatButtonsTime = Time.time + (!itemsVisible ? 0.5f : 0.8f);
 
 			// The count only drops when the items turn visible, so a sequence of 5 blinks always
 			// ends lit. At zero the timer is cleared so the next chat can schedule a new first
 			// toggle.
-			if (b)
+			if (itemsVisible)
 			{
 				blinkMultiplayerShowChatButtonsCount--;
 				if (blinkMultiplayerShowChatButtonsCount == 0) blinkMultiplayerShowChatButtonsTime = 0;
@@ -719,20 +719,20 @@ public class UI_Multiplayer : MonoBehaviour
 
 	public static void UpdateTurnUI()
 	{
-		if (instance) instance.UpdateTurnUI2();
+		if (instance) instance.UpdateTurnControls();
 	}
 
-	void UpdateTurnUI2()
+	void UpdateTurnControls()
 	{
-		MUI_click_Effect q;
-		bool b = MultiplayerMission.IsCurrentTurnOfLocalPlayer();
+		MUI_click_Effect clickEffect;
+		bool localPlayerTurn = MultiplayerMission.IsCurrentTurnOfLocalPlayer();
 
 		// Controls are enabled only on the local player's turn. Objects without MUI_click_Effect
 		// are skipped.
 		for (int i = 0; i < otherTurnDisabledUI.Length; i++)
 		{
-			q = (MUI_click_Effect)otherTurnDisabledUI[i].GetComponent(typeof(MUI_click_Effect));
-			if (q) q.SetEnabled(b);
+			clickEffect = (MUI_click_Effect)otherTurnDisabledUI[i].GetComponent(typeof(MUI_click_Effect));
+			if (clickEffect) clickEffect.SetEnabled(localPlayerTurn);
 		}
 	}
 
